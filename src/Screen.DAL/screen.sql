@@ -1,10 +1,13 @@
--- The screens' tables and stored procedures; they read the POS system's tables too.
 CREATE TABLE t_screen_parameter (vch_parameter NVARCHAR(50), vch_value NVARCHAR(200), vch_explain NVARCHAR(200));
 CREATE TABLE t_screen_info (ScreenNo NVARCHAR(20) PRIMARY KEY, ScreenName NVARCHAR(50), BranchNo NVARCHAR(20), Type INT,
   TemplateType INT, CreateTime DATETIME, LastOperate DATETIME, State INT, Url NVARCHAR(500));
 CREATE TABLE t_screen_advertising_info (FlowId INT IDENTITY(1,1) PRIMARY KEY, ScreenNo NVARCHAR(20), BranchNo NVARCHAR(20),
   FilePath NVARCHAR(500));
 CREATE TABLE t_screen_dish_out (ch_dishno NVARCHAR(20), vch_spec NVARCHAR(50), PRIMARY KEY (ch_dishno, vch_spec));
+GO
+CREATE VIEW v_screen_sales AS SELECT s.*, d.vch_dishname, t.ch_typeno, t.vch_typename, b.vch_branchname, b.vch_area FROM cybr_sales s
+  JOIN cybr_dish d ON d.ch_dishno = s.ch_dishno AND d.vch_spec = s.vch_spec JOIN cybr_dish_type t ON t.ch_typeno = d.ch_typeno
+  JOIN cybr_branch b ON b.ch_branchno = s.ch_branchno
 GO
 CREATE PROCEDURE sp_screen_branch_info AS
 SELECT * FROM cybr_branch ORDER BY ch_branchno
@@ -52,21 +55,18 @@ SELECT TOP (@topcount) d.* FROM t_screen_dish_out o JOIN cybr_dish d ON d.ch_dis
 ORDER BY d.ch_dishno
 GO
 CREATE PROCEDURE sp_screen_branch_dish_sales @branchno NVARCHAR(20), @topcount INT, @sortby INT AS
-SELECT TOP (@topcount) d.vch_dishname, SUM(s.num_num) AS num_num, SUM(s.num_amount) AS num_amount FROM cybr_sales s
-  JOIN cybr_dish d ON d.ch_dishno = s.ch_dishno AND d.vch_spec = s.vch_spec WHERE s.ch_branchno = @branchno
-GROUP BY d.ch_dishno, d.vch_spec, d.vch_dishname
-ORDER BY CASE WHEN @sortby = 1 THEN SUM(s.num_amount) ELSE SUM(s.num_num) END DESC
+SELECT TOP (@topcount) vch_dishname, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM v_screen_sales
+WHERE ch_branchno = @branchno GROUP BY ch_dishno, vch_spec, vch_dishname
+ORDER BY CASE WHEN @sortby = 1 THEN SUM(num_amount) ELSE SUM(num_num) END DESC
 GO
 CREATE PROCEDURE sp_screen_branch_dish_special_sales @branchno NVARCHAR(20), @topcount INT AS
-SELECT TOP (@topcount) d.vch_dishname, SUM(s.num_num) AS num_num, SUM(s.num_amount) AS num_amount FROM cybr_sales s
+SELECT TOP (@topcount) vch_dishname, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM v_screen_sales s
   JOIN t_screen_dish_out o ON o.ch_dishno = s.ch_dishno AND o.vch_spec = s.vch_spec
-  JOIN cybr_dish d ON d.ch_dishno = s.ch_dishno AND d.vch_spec = s.vch_spec WHERE s.ch_branchno = @branchno
-GROUP BY d.ch_dishno, d.vch_spec, d.vch_dishname ORDER BY SUM(s.num_amount) DESC
+WHERE ch_branchno = @branchno GROUP BY s.ch_dishno, s.vch_spec, vch_dishname ORDER BY SUM(num_amount) DESC
 GO
 CREATE PROCEDURE sp_screen_branch_type_sales @branchno NVARCHAR(20), @topcount INT AS
-SELECT TOP (@topcount) t.vch_typename, SUM(s.num_num) AS num_num, SUM(s.num_amount) AS num_amount FROM cybr_sales s
-  JOIN cybr_dish d ON d.ch_dishno = s.ch_dishno AND d.vch_spec = s.vch_spec JOIN cybr_dish_type t ON t.ch_typeno = d.ch_typeno
-WHERE s.ch_branchno = @branchno GROUP BY t.ch_typeno, t.vch_typename ORDER BY SUM(s.num_amount) DESC
+SELECT TOP (@topcount) vch_typename, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM v_screen_sales
+WHERE ch_branchno = @branchno GROUP BY ch_typeno, vch_typename ORDER BY SUM(num_amount) DESC
 GO
 CREATE PROCEDURE sp_screen_branch_recharge @branchno NVARCHAR(20), @topcount INT AS
 SELECT TOP (@topcount) vch_member_type, SUM(num_amount) AS num_amount FROM cybr_recharge WHERE ch_branchno = @branchno
@@ -79,23 +79,20 @@ CREATE PROCEDURE sp_screen_branch_statistics @branchno NVARCHAR(20) AS
 SELECT COUNT(*) AS num_count, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM cybr_sales WHERE ch_branchno = @branchno
 GO
 CREATE PROCEDURE sp_screen_headquarters_dish_sales @topcount INT AS
-SELECT TOP (@topcount) d.vch_dishname, SUM(s.num_num) AS num_num, SUM(s.num_amount) AS num_amount FROM cybr_sales s
-  JOIN cybr_dish d ON d.ch_dishno = s.ch_dishno AND d.vch_spec = s.vch_spec
-GROUP BY d.ch_dishno, d.vch_spec, d.vch_dishname ORDER BY SUM(s.num_num) DESC
+SELECT TOP (@topcount) vch_dishname, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM v_screen_sales
+GROUP BY ch_dishno, vch_spec, vch_dishname ORDER BY SUM(num_num) DESC
 GO
 CREATE PROCEDURE sp_screen_headquarters_branch_sales @topcount INT, @type INT AS
-SELECT TOP (@topcount) b.vch_branchname, SUM(s.num_num) AS num_num, SUM(s.num_amount) AS num_amount FROM cybr_sales s
-  JOIN cybr_branch b ON b.ch_branchno = s.ch_branchno GROUP BY b.ch_branchno, b.vch_branchname
-ORDER BY CASE WHEN @type = 1 THEN SUM(s.num_amount) ELSE SUM(s.num_num) END DESC
+SELECT TOP (@topcount) vch_branchname, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM v_screen_sales
+GROUP BY ch_branchno, vch_branchname ORDER BY CASE WHEN @type = 1 THEN SUM(num_amount) ELSE SUM(num_num) END DESC
 GO
 CREATE PROCEDURE sp_screen_headquarters_type_sales @topcount INT AS
-SELECT TOP (@topcount) t.vch_typename, SUM(s.num_num) AS num_num, SUM(s.num_amount) AS num_amount FROM cybr_sales s
-  JOIN cybr_dish d ON d.ch_dishno = s.ch_dishno AND d.vch_spec = s.vch_spec JOIN cybr_dish_type t ON t.ch_typeno = d.ch_typeno
-GROUP BY t.ch_typeno, t.vch_typename ORDER BY SUM(s.num_amount) DESC
+SELECT TOP (@topcount) vch_typename, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM v_screen_sales
+GROUP BY ch_typeno, vch_typename ORDER BY SUM(num_amount) DESC
 GO
 CREATE PROCEDURE sp_screen_headquarters_area_sales @topcount INT AS
-SELECT TOP (@topcount) b.vch_area, SUM(s.num_num) AS num_num, SUM(s.num_amount) AS num_amount FROM cybr_sales s
-  JOIN cybr_branch b ON b.ch_branchno = s.ch_branchno GROUP BY b.vch_area ORDER BY SUM(s.num_amount) DESC
+SELECT TOP (@topcount) vch_area, SUM(num_num) AS num_num, SUM(num_amount) AS num_amount FROM v_screen_sales
+GROUP BY vch_area ORDER BY SUM(num_amount) DESC
 GO
 CREATE PROCEDURE sp_screen_headquarters_recharge @topcount INT AS
 SELECT TOP (@topcount) vch_member_type, SUM(num_amount) AS num_amount FROM cybr_recharge
