@@ -84,7 +84,7 @@ namespace JALVINO.Screen.DAL
                     Parameters =
                         new SqlParameter[] {
                             new SqlParameter("@DishNo",item.ch_dishno),
-                            new SqlParameter("@Spec",item.vch_spec)}
+                            new SqlParameter("@Spec",item.vch_spec ?? string.Empty)}
                 });
             }
             _helper.ExcuteByTransaction(models);

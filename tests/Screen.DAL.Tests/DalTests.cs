@@ -98,7 +98,7 @@ public class DalTests
         Assert.Equal(new[] { "D2" }, Column(dal.GetDishs("S1", "", 2, 1), "ch_dishno"));
         dal.SaveDishOut(Dishes("D1", "D2"));
         Assert.Equal(new[] { "Noodles", "Dumplings" }, Column(dal.GetDishsOut(), "vch_dishname"));
-        dal.DelDishOut(Dishes("D1", "D2"));
+        dal.DelDishOut([new() { ch_dishno = "D1" }, .. Dishes("D2")]);
         Assert.Empty(dal.GetDishsOut().Tables[0].Rows);
     }
 
