@@ -31,18 +31,18 @@ namespace JALVINO.Screen.DAL
 
         public void Insert(ScreenInfoModel model)
         {
-            string seriesNo = string.Empty;
+            string screenNo = string.Empty;
             string strSql = string.Format("select max(ScreenNo) from t_screen_info where ScreenNo like '{0}%'", DateTime.Now.ToString("yyMMdd"));
             var val = _helper.ExcuteForSingle(strSql, null);
             if (string.IsNullOrEmpty(val.ToString()))
             {
-                seriesNo = DateTime.Now.ToString("yyMMdd") + "001";
+                screenNo = DateTime.Now.ToString("yyMMdd") + "001";
             }
             else
             {
-                seriesNo = DateTime.Now.ToString("yyMMdd") + (Convert.ToInt32(val.ToString().Substring(6)) + 1).ToString("000");
+                screenNo = DateTime.Now.ToString("yyMMdd") + (Convert.ToInt32(val.ToString().Substring(6)) + 1).ToString("000");
             }
-            model.ScreenNo = seriesNo;
+            model.ScreenNo = screenNo;
             strSql = @"INSERT INTO t_screen_info(ScreenNo,ScreenName,BranchNo,Type,TemplateType,CreateTime,LastOperate,State,Url)VALUES
                     (@ScreenNo,@ScreenName,@BranchNo,@Type,@TemplateType,@CreateTime,@LastOperate,@State,@Url)";
 
